@@ -24,37 +24,37 @@ namespace EvviVan
 
             String DEK;
 
-            statusCode = RDSGlobals.SignErrorCodes.OK;
+            statusCode = RDSGlobals.SignErrorCodes.None;
             signatureId = String.Empty;
             signedFilePath = String.Empty;
 
             // Check if input file exists
             if (!File.Exists(filePath))
-                statusCode = RDSGlobals.SignErrorCodes.INPUT_FILE_DOES_NOT_EXIST;
+                statusCode = RDSGlobals.SignErrorCodes.PDFFileNotFound;
 
             // Check if input file is a PDF
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
                 if (!filePath.Substring(filePath.Length - 4).ToLower().Equals(".pdf"))
-                    statusCode = RDSGlobals.SignErrorCodes.INPUT_FILE_INVALID_FORMAT;
+                    statusCode = RDSGlobals.SignErrorCodes.UnsupportedFileType;
 
             // Get certificate details
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
             {
                 certDetails = new QuadazaDigitalSignatureDetails();
 
                 if (!certDetails.GetDetails(certificateId))
-                    statusCode = RDSGlobals.SignErrorCodes.CERTIFICATE_DETAILS_ERROR;
+                    statusCode = RDSGlobals.SignErrorCodes.UnknownCertificateId;
             }
             else
                 certDetails = null;
 
             // Check if Private Key file exists
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
                 if (!File.Exists(certDetails.privateKeyPath))
-                    statusCode = RDSGlobals.SignErrorCodes.PRIVATE_KEY_DOES_NOT_EXIST;
+                    statusCode = RDSGlobals.SignErrorCodes.PFXFileNotFound;
 
             // Validate archive path
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
             {
                 if ((archivePath == String.Empty) || (archivePath == null))
                     archivePath = certDetails.archivePath;
@@ -67,12 +67,12 @@ namespace EvviVan
                 catch (Exception ex)
                 {
                     // Cannot create archive folder
-                    statusCode = RDSGlobals.SignErrorCodes.INVALID_ARCHIVE_PATH;
+                    statusCode = RDSGlobals.SignErrorCodes.FailedToCreateDirectory;
                 }
             }
 
             // Sign
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
             {
                 signatureId = Guid.NewGuid().ToString();
                 archivePath = archivePath + "\\" + signatureId;
@@ -88,7 +88,7 @@ namespace EvviVan
                                       certDetails.timeStampURL, out signedFilePath);
 
                     // If success, delete input file
-                    if (statusCode == RDSGlobals.SignErrorCodes.SUCCESS)
+                    if (statusCode == RDSGlobals.SignErrorCodes.SuccessfulSign)
                     {
                         try
                         {
@@ -99,7 +99,7 @@ namespace EvviVan
                     }
                 }
                 else
-                    statusCode = RDSGlobals.SignErrorCodes.DEK_ERROR;
+                    statusCode = RDSGlobals.SignErrorCodes.WrongPIN;
             }
 
             return new SignStatusDTO()
@@ -114,7 +114,7 @@ namespace EvviVan
         public static SignStatusDTO GetSignedFilePathBySignatureId(String signatureId, Guid certificateId, String archivePath)
         {
             String signedFilePath = String.Empty ;
-            RDSGlobals.SignErrorCodes statusCode = RDSGlobals.SignErrorCodes.OK;
+            RDSGlobals.SignErrorCodes statusCode = RDSGlobals.SignErrorCodes.None;
             QuadazaDigitalSignatureDetails certDetails;
             String[] files ;
             Guid parsedSignatureId;
@@ -125,7 +125,7 @@ namespace EvviVan
                 certDetails = new QuadazaDigitalSignatureDetails();
 
                 if (!certDetails.GetDetails(certificateId))
-                    statusCode = RDSGlobals.SignErrorCodes.CERTIFICATE_DETAILS_ERROR;
+                    statusCode = RDSGlobals.SignErrorCodes.UnknownCertificateId;
                 else
                     archivePath = certDetails.archivePath;
             }
@@ -136,13 +136,13 @@ namespace EvviVan
                 if (files.Length > 0)
                 {
                     signedFilePath = Path.Combine(archivePath, signatureId , files[0] );
-                    statusCode = RDSGlobals.SignErrorCodes.SUCCESS ;
+                    statusCode = RDSGlobals.SignErrorCodes.SuccessfulSign ;
                 }
                 else
-                    statusCode = RDSGlobals.SignErrorCodes.INPUT_FILE_DOES_NOT_EXIST;
+                    statusCode = RDSGlobals.SignErrorCodes.PDFFileNotFound;
             }
             else
-                statusCode = RDSGlobals.SignErrorCodes.INVALID_SIGNATURE_ID;
+                statusCode = RDSGlobals.SignErrorCodes.UnknownSignatureId;
 
             return new SignStatusDTO()
             {
@@ -162,21 +162,21 @@ namespace EvviVan
 
             String DEK;
 
-            statusCode = RDSGlobals.SignErrorCodes.OK;
+            statusCode = RDSGlobals.SignErrorCodes.None;
 
             // Get certificate details
             certDetails = new QuadazaDigitalSignatureDetails();
 
             if (!certDetails.GetDetails(certificateId))
-                statusCode = RDSGlobals.SignErrorCodes.CERTIFICATE_DETAILS_ERROR;
+                statusCode = RDSGlobals.SignErrorCodes.UnknownCertificateId;
             
             // Check if Private Key file exists
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
                 if (!File.Exists(certDetails.privateKeyPath))
-                    statusCode = RDSGlobals.SignErrorCodes.PRIVATE_KEY_DOES_NOT_EXIST;
+                    statusCode = RDSGlobals.SignErrorCodes.PFXFileNotFound;
 
             // Validate archive path
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
             {
                 if ((archivePath == String.Empty) || (archivePath == null))
                     archivePath = certDetails.archivePath;
@@ -189,34 +189,34 @@ namespace EvviVan
                 catch (Exception ex)
                 {
                     // Cannot create archive folder
-                    statusCode = RDSGlobals.SignErrorCodes.INVALID_ARCHIVE_PATH;
+                    statusCode = RDSGlobals.SignErrorCodes.FailedToCreateDirectory;
                 }
             }
 
             // Check certificate status
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
             {
                 certStatus = QuadazaDigitalSignatureClientMethods.CheckCertificateStatus(certificateId, userId);
 
                 if (certStatus == RDSGlobals.CertificateStatus.REVOKED)
-                    statusCode = RDSGlobals.SignErrorCodes.CERTIFICATE_REVOKED;
+                    statusCode = RDSGlobals.SignErrorCodes.CertificateRevoked;
                 else
-                    if (certStatus == RDSGlobals.CertificateStatus.EXPIRED)
-                        statusCode = RDSGlobals.SignErrorCodes.CERTIFICATE_EXPIRED;
+                    if (certStatus == RDSGlobals.CertificateStatus.INVALID)
+                        statusCode = RDSGlobals.SignErrorCodes.CertificateOutOfDate;
             }
 
             // Check if can get Certificate
-            if (statusCode == RDSGlobals.SignErrorCodes.OK)
+            if (statusCode == RDSGlobals.SignErrorCodes.None)
             {
                 //Get DEK from certificate
                 DEK = certDetails.GetDEK(userId, PIN);
 
                 if (DEK != String.Empty)
                 {
-                    statusCode = RDSGlobals.SignErrorCodes.SUCCESS;
+                    statusCode = RDSGlobals.SignErrorCodes.SuccessfulSign;
                 }
                 else
-                    statusCode = RDSGlobals.SignErrorCodes.DEK_ERROR;
+                    statusCode = RDSGlobals.SignErrorCodes.WrongPIN;
             }
 
             return new SignStatusDTO()
@@ -235,7 +235,7 @@ namespace EvviVan
             RDSGlobals.SignErrorCodes statusCode;
             PDFSignDll.PDFSign PDFSignObj;
 
-            statusCode = RDSGlobals.SignErrorCodes.OK;
+            statusCode = RDSGlobals.SignErrorCodes.None;
             signedFilePath = String.Empty;
 
             PDFSignObj = new PDFSignDll.PDFSign("<PDFSIGN_LICENSE_KEY>");
@@ -249,7 +249,7 @@ namespace EvviVan
             {
                 //Open file error
                 ClientLogger.LogError("QuadazaDigitalSignatureClient.Sign.LoadPDFDocumentFromArray()", ex);
-                return RDSGlobals.SignErrorCodes.INPUT_FILE_CANNOT_BE_OPENED;
+                return RDSGlobals.SignErrorCodes.LoadPDFDocumentError;
             }
 
             // Load certificate
@@ -261,7 +261,7 @@ namespace EvviVan
             {
                 //Open file error
                 ClientLogger.LogError("QuadazaDigitalSignatureClient.Sign.LoadCertificate()", ex);
-                return RDSGlobals.SignErrorCodes.INPUT_FILE_CANNOT_BE_OPENED;
+                return RDSGlobals.SignErrorCodes.LoadPDFDocumentError;
             }
 
             // Configure settings
@@ -305,7 +305,7 @@ namespace EvviVan
                 {
                     //TimeStamp URL error
                     ClientLogger.LogError("QuadazaDigitalSignatureClient.Sign.TimeStamping.ServerURL()", ex);
-                    return RDSGlobals.SignErrorCodes.UNABLE_TO_PLACE_TIMESTAMP;
+                    return RDSGlobals.SignErrorCodes.BadTimeStampURL;
                 }
             }
 
@@ -319,7 +319,7 @@ namespace EvviVan
             try
             {
                 File.WriteAllBytes(archivePath + filename, PDFSignObj.ApplyDigitalSignature());
-                statusCode = RDSGlobals.SignErrorCodes.SUCCESS;
+                statusCode = RDSGlobals.SignErrorCodes.SuccessfulSign;
 
                 signedFilePath = archivePath + filename;
             }
@@ -327,7 +327,7 @@ namespace EvviVan
             {
                 // Signing error
                 ClientLogger.LogError("QuadazaDigitalSignatureClient.Sign.ApplyDigitalSignature()", ex);
-                statusCode = RDSGlobals.SignErrorCodes.INPUT_FILE_SIGN_ERROR;
+                statusCode = RDSGlobals.SignErrorCodes.ApplyDigitalSignatureFailed;
             }
 
             return statusCode;
@@ -337,7 +337,7 @@ namespace EvviVan
 
         public static RDSGlobals.QuadazaAuthenticationError AuthenticateUser(String username, String password, out String userId)
         {
-            RDSGlobals.QuadazaAuthenticationError retVal = RDSGlobals.QuadazaAuthenticationError.PROBLEM;
+            RDSGlobals.QuadazaAuthenticationError retVal = RDSGlobals.QuadazaAuthenticationError.LOGIN_FAILURE;
             userId = String.Empty;
 
             Guid tmpUserId;
@@ -364,7 +364,7 @@ namespace EvviVan
 
         public static String GetCertificateList(String userId , RDSGlobals.QuadazaCertificateType type)
         {
-            if (type == RDSGlobals.QuadazaCertificateType.LOCAL)
+            if (type == RDSGlobals.QuadazaCertificateType.LOCAL_CERTIFICATE)
                 return QuadazaDigitalSignatureClientMethods.GetLocalCertificateList(new Guid(userId));
             else
                 return QuadazaDigitalSignatureClientMethods.GetWebCertificateList(new Guid(userId));
@@ -405,7 +405,7 @@ namespace EvviVan
             subject = "C=IL, E=" + email + ", O=" + companyIdNumber + " " + companyName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty) +
                         ", CN=" + fullName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty);
 
-            if (type == RDSGlobals.QuadazaCertificateType.LOCAL)
+            if (type == RDSGlobals.QuadazaCertificateType.LOCAL_CERTIFICATE)
             {
                 caCertId = new Guid("95E1EF19-CB89-47F1-AF57-064EFFBF6E22");
                 caCertPass = "<CA_LOCAL_CERT_PASSWORD>" ;
@@ -427,7 +427,7 @@ namespace EvviVan
             Guid caCertId;
             String caCertPass;
 
-            if (type == RDSGlobals.QuadazaCertificateType.LOCAL)
+            if (type == RDSGlobals.QuadazaCertificateType.LOCAL_CERTIFICATE)
             {
                 caCertId = new Guid("95E1EF19-CB89-47F1-AF57-064EFFBF6E22");
                 caCertPass = "<CA_LOCAL_CERT_PASSWORD>";
