@@ -1,6 +1,7 @@
 using System;
 using System.ServiceModel;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
 using BelmeRix.QuadazaDigitalSignatureService;
@@ -16,10 +17,13 @@ namespace BelmeRix
         /// </summary>
         internal static QuadazaDigitalSignatureServiceClient GetClient()
         {
-            BasicHttpBinding binding = new BasicHttpBinding();
-            binding.Security.Mode = BasicHttpSecurityMode.Transport;
+            //The service address comes from the appSettings key QuadazaServiceAddress
+            String address = ConfigurationManager.AppSettings["QuadazaServiceAddress"] ?? "https://api.signature-service.example/signature/QuadazaDigitalSignature.svc/basic";
 
-            EndpointAddress endpoint = new EndpointAddress("https://api.signature-service.example/signature/QuadazaDigitalSignature.svc/basic");
+            BasicHttpBinding binding = new BasicHttpBinding();
+            binding.Security.Mode = address.StartsWith("https:", StringComparison.OrdinalIgnoreCase) ? BasicHttpSecurityMode.Transport : BasicHttpSecurityMode.None;
+
+            EndpointAddress endpoint = new EndpointAddress(address);
 
             //Creates an instance of the BelmeRix client 
             QuadazaDigitalSignatureServiceClient quadazaClient = new QuadazaDigitalSignatureServiceClient(binding, endpoint);
