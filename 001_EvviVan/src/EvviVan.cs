@@ -130,7 +130,9 @@ namespace EvviVan
                     archivePath = certDetails.archivePath;
             }
 
-            if (Guid.TryParse(signatureId, out parsedSignatureId) && Directory.Exists(Path.Combine(archivePath, signatureId)))
+            if (statusCode == RDSGlobals.SignErrorCodes.UnknownCertificateId)
+                signedFilePath = String.Empty;
+            else if (Guid.TryParse(signatureId, out parsedSignatureId) && Directory.Exists(Path.Combine(archivePath, signatureId)))
             {
                 files = Directory.GetFiles(Path.Combine(archivePath, signatureId));
                 if (files.Length > 0)

@@ -105,7 +105,7 @@ namespace PDFSignDll
             int contentsSize = 8192 + (timeStampClient == null ? 0 : timeStampClient.GetTokenSizeEstimate());
 
             MemoryStream output = new MemoryStream();
-            PdfStamper stamper = PdfStamper.CreateSignature(new PdfReader(document), output, '\0');
+            PdfStamper stamper = PdfStamper.CreateSignature(new PdfReader(document), output, '\0', null, true);
             PdfSignatureAppearance appearance = stamper.SignatureAppearance;
 
             appearance.SetCrypto(null, chain, null, PdfSignatureAppearance.SelfSigned);

@@ -1,7 +1,8 @@
 // Stand-in for the remote signature service, which can't be had here. It implements BelmeRix's
 // contract with the state kept in memory: membership is a plain sign-in stand-in, credits are
 // bought so a user has none until AddCredit (called only by a test), and certificates are issued
-// by its own CA, made with BouncyCastle. Operations that nothing calls throw NotSupportedException.
+// by its own CA, made with BouncyCastle, which also signs the RFC 3161 time-stamps that it answers.
+// Operations that nothing calls throw NotSupportedException.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,6 +18,8 @@ using Org.BouncyCastle.Crypto.Operators;
 using Org.BouncyCastle.Math;
 using Org.BouncyCastle.Pkcs;
 using Org.BouncyCastle.Security;
+using Org.BouncyCastle.Tsp;
+using Org.BouncyCastle.Utilities.Collections;
 using Org.BouncyCastle.X509;
 
 namespace QuadazaDigitalSignatureServer
@@ -40,6 +43,7 @@ namespace QuadazaDigitalSignatureServer
         static readonly SecureRandom random = new SecureRandom();
         readonly string folder = AppDomain.CurrentDomain.BaseDirectory;
         readonly Authority root;
+        readonly TimeStampTokenGenerator timeStamper;
         readonly List<User> users = new List<User>();
         readonly List<Company> companies = new List<Company>();
         readonly List<CreditRecord> credits = new List<CreditRecord>();
@@ -50,6 +54,11 @@ namespace QuadazaDigitalSignatureServer
             root = NewAuthority("C=IL, O=Quadaza Root CA", null);
             foreach (string[] company in ReadRows("Companies.txt"))
                 companies.Add(new Company { Id = new Guid(company[0]), PIN = company[1], CA = NewAuthority(company[2], root) });
+
+            AsymmetricCipherKeyPair keys = NewKeyPair();
+            X509Certificate timeStampCertificate = Issue("C=IL, O=Quadaza Time-Stamping", keys.Public, root, DateTime.Now.AddYears(10), KeyPurposeID.id_kp_timeStamping);
+            timeStamper = new TimeStampTokenGenerator(keys.Private, timeStampCertificate, TspAlgorithms.Sha256, "1.3.6.1.4.1.1.1");
+            timeStamper.SetCertificates(CollectionUtilities.CreateStore(new[] { timeStampCertificate }));
         }
 
         #region Keys and certificates
@@ -331,6 +340,20 @@ namespace QuadazaDigitalSignatureServer
                 return WebSignErrorCodes.ApplyDigitalSignatureFailed;
             }
             return WebSignErrorCodes.SuccessfulSign;
+        }
+
+        #endregion
+
+        #region Time-stamps
+
+        /// <summary>
+        /// Answers an RFC 3161 time-stamp request (DER) with a granted response signed by the
+        /// stand-in's time-stamping certificate
+        /// </summary>
+        public byte[] TimeStamp(byte[] request)
+        {
+            TimeStampResponseGenerator generator = new TimeStampResponseGenerator(timeStamper, TspAlgorithms.Allowed);
+            return generator.Generate(new TimeStampRequest(request), new BigInteger(63, random), DateTime.UtcNow).GetEncoded();
         }
 
         #endregion
