@@ -136,7 +136,7 @@ namespace BelmeRix
             }
             catch (Exception e)
             {
-                ClientLogger.LogError("QuadazaDigitalSignatureClientMethods.ConnectUser()", e);
+                ClientLogger.LogError("QuadazaDigitalSignatureClientMethods.NewMembershipUser()", e);
                 client.Abort();
                 userId = -1;
             }
@@ -605,7 +605,7 @@ namespace BelmeRix
             }
             catch (Exception e)
             {
-                ClientLogger.LogError("QuadazaDigitalSignatureClientMethods.ConnectUser()", e);
+                ClientLogger.LogError("QuadazaDigitalSignatureClientMethods.GetMailDesignTemplate()", e);
                 client.Abort();
             }
         }
@@ -660,7 +660,7 @@ namespace BelmeRix
             }
             catch (Exception e)
             {
-                ClientLogger.LogError("QuadazaDigitalSignatureClientMethods.CheckUserCertificatePIN()", e);
+                ClientLogger.LogError("QuadazaDigitalSignatureClientMethods.WebSignFile()", e);
 
                 client.Abort();
             }
