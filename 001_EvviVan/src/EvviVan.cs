@@ -130,6 +130,7 @@ namespace EvviVan
                     archivePath = certDetails.archivePath;
             }
 
+            // Without the certificate's archive path there is no folder to look in
             if (statusCode == RDSGlobals.SignErrorCodes.UnknownCertificateId)
                 signedFilePath = String.Empty;
             else if (Guid.TryParse(signatureId, out parsedSignatureId) && Directory.Exists(Path.Combine(archivePath, signatureId)))
