@@ -138,7 +138,7 @@ namespace EvviVan
                 files = Directory.GetFiles(Path.Combine(archivePath, signatureId));
                 if (files.Length > 0)
                 {
-                    signedFilePath = Path.Combine(archivePath, signatureId , files[0] );
+                    signedFilePath = Path.Combine(archivePath, signatureId , Path.GetFileName(files[0]) );
                     statusCode = RDSGlobals.SignErrorCodes.SuccessfulSign ;
                 }
                 else
@@ -262,9 +262,9 @@ namespace EvviVan
             }
             catch (Exception ex)
             {
-                //Open file error
+                //Load certificate error
                 ClientLogger.LogError("QuadazaDigitalSignatureClient.Sign.LoadCertificate()", ex);
-                return RDSGlobals.SignErrorCodes.LoadPDFDocumentError;
+                return RDSGlobals.SignErrorCodes.LoadCertificateError;
             }
 
             // Configure settings
@@ -313,10 +313,10 @@ namespace EvviVan
             }
 
             String filename;
-            if (file.LastIndexOf("\\") >= 0)
-                filename = file.Substring(file.LastIndexOf("\\"));
+            if (file.LastIndexOfAny(new char[] { '\\', '/' }) >= 0)
+                filename = "\\" + file.Substring(file.LastIndexOfAny(new char[] { '\\', '/' }) + 1);
             else
-                filename = file;
+                filename = "\\" + file;
 
             // Apply Digital Signature
             try
@@ -386,7 +386,7 @@ namespace EvviVan
         {
             String subject;
 
-            subject = "C=IL, E=" + email + ", O=" + idNumber + " " + fullName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty);
+            subject = "C=IL, E=" + email.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty) + ", O=" + idNumber + " " + fullName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty);
 
             return QuadazaDigitalSignatureClientMethods.NewCompanyCertificate(new Guid(userId), idNumber, friendlyName, fullName, subject, PIN);
         }
@@ -405,7 +405,7 @@ namespace EvviVan
             Guid caCertId;
             String caCertPass;
 
-            subject = "C=IL, E=" + email + ", O=" + companyIdNumber + " " + companyName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty) +
+            subject = "C=IL, E=" + email.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty) + ", O=" + companyIdNumber + " " + companyName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty) +
                         ", CN=" + fullName.Replace(',', ' ').Replace('=', ' ').Replace("\"", String.Empty);
 
             if (type == RDSGlobals.QuadazaCertificateType.LOCAL_CERTIFICATE)

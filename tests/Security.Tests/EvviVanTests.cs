@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Security.Cryptography.X509Certificates;
 using BelmeRix;
 using iTextSharp.text.pdf;
 using Xunit;
@@ -30,10 +31,10 @@ namespace Security.Tests
         /// <summary>
         /// A certificate made through EvviVan on the user's credit, with its id
         /// </summary>
-        Guid NewCertificate(RDSGlobals.QuadazaCertificateType type)
+        Guid NewCertificate(RDSGlobals.QuadazaCertificateType type, string email = "signer@example.com")
         {
             string friendlyName = "signer " + creditId;
-            Assert.True(EvviVan.EvviVan.NewUserCertificate(userId, creditId, friendlyName, "Full Name", "signer@example.com", StandIn.PIN,
+            Assert.True(EvviVan.EvviVan.NewUserCertificate(userId, creditId, friendlyName, "Full Name", email, StandIn.PIN,
                                                             StandIn.NewFolder(), archive, "Company", 1, type));
             Guid certificateId = StandIn.Service.GetCreditList(userId)[0].CertificateId;
             if (type == Local)
@@ -98,11 +99,15 @@ namespace Security.Tests
         [Fact]
         public void LocalCertificateIsListedInstalledAndWebOneRemoteList()
         {
-            Guid certificateId = NewCertificate(Local);
+            Guid certificateId = NewCertificate(Local, "signer@example.com, CN=Other");
             Assert.StartsWith(certificateId.ToString(), EvviVan.EvviVan.GetCertificateList(userId.ToString(), Local));
             Assert.EndsWith("\t" + (int)RDSGlobals.CertificateStatus.INSTALLED + "\n", EvviVan.EvviVan.GetCertificateList(userId.ToString(), Local));
             Assert.Equal(String.Empty, EvviVan.EvviVan.GetCertificateList(userId.ToString(), Web));
             Assert.Equal(30, EvviVan.EvviVan.GetCertificateValidDays(userId, certificateId));
+
+            var details = new QuadazaDigitalSignatureDetails();
+            details.GetDetails(certificateId);
+            Assert.DoesNotContain("CN=Other", new X509Certificate2(details.publicKeyPath).Subject);
         }
 
         [Fact]
@@ -135,6 +140,15 @@ namespace Security.Tests
             Assert.Equal(Codes.SuccessfulSign, withoutArchive.status);
             Assert.Equal(withArchive.signed_file_path, withoutArchive.signed_file_path);
             Assert.Equal(File.ReadAllBytes(signed.signed_file_path), File.ReadAllBytes(withArchive.signed_file_path));
+
+            var slashed = EvviVan.EvviVan.Sign(NewPdf().Replace('\\', '/'), userId, certificateId, StandIn.PIN, archive);
+            Assert.Equal(archive + "\\" + slashed.signature_id + "\\document.pdf", slashed.signed_file_path);
+
+            string relativeArchive = "archive" + Guid.NewGuid().ToString("N");
+            Directory.CreateDirectory(Path.Combine(relativeArchive, signed.signature_id));
+            File.Copy(signed.signed_file_path, Path.Combine(relativeArchive, signed.signature_id, "document.pdf"));
+            Assert.True(File.Exists(EvviVan.EvviVan.GetSignedFilePathBySignatureId(signed.signature_id, certificateId, relativeArchive).signed_file_path));
+            Directory.Delete(relativeArchive, true);
         }
 
         [Fact]
