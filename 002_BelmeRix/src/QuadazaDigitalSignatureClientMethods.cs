@@ -650,7 +650,7 @@ namespace BelmeRix
         {
             QuadazaDigitalSignatureServiceClient client = GetClient();
 
-            RDSGlobals.SignErrorCodes returnValue = RDSGlobals.SignErrorCodes.None;
+            RDSGlobals.SignErrorCodes returnValue = RDSGlobals.SignErrorCodes.ClientError;
 
             try
             {

@@ -87,7 +87,7 @@ namespace BelmeRix
             try
             {
                 //GET FRIENDLY NAME
-                RegistryKey theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates");
+                RegistryKey theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates");
                 foreach (string keyName in theKey.GetValueNames())
                 {
                     // Value names are compared without case, so a stored GUID in upper or lower
@@ -104,7 +104,7 @@ namespace BelmeRix
                 {
                     certificateIdDetails = certificateId;
 
-                    theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates\" + certificateIdDetails.ToString());
+                    theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates\" + certificateIdDetails.ToString());
                     foreach (string keyName in theKey.GetValueNames())
                     {
                         switch (keyName.ToLower())
@@ -178,6 +178,7 @@ namespace BelmeRix
         public bool SetDetails()
         {
             bool RetVal = false;
+            RegistryKey theKey = null;
 
             try
             {
@@ -186,7 +187,7 @@ namespace BelmeRix
                 if (certificateIdDetails == Guid.Empty)
                     return false;
 
-                RegistryKey theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates");
+                theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates");
                 // The parent key maps the GUID text to the friendly name. GetDetails needs this
                 // entry before it will read the per-certificate subkey.
                 theKey.SetValue(certificateIdDetails.ToString(), friendlyName);
@@ -217,6 +218,8 @@ namespace BelmeRix
             catch (Exception ex)
             {
                 RetVal = false;
+                if (theKey != null)
+                    theKey.Close();
 
                 ClientLogger.LogError("QuadazaDigitalSignatureDetails.SetDetails()", ex);
             }
@@ -232,12 +235,13 @@ namespace BelmeRix
             try
             {
                 //GET KEY
-                theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates");
+                theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates");
                 foreach (string keyName in theKey.GetValueNames())
                 {
                     // Each entry is { friendly name, lower-case GUID text }.
                     RetVal.Add(new string[] {theKey.GetValue(keyName).ToString(), keyName.ToLower() });
                 }
+                theKey.Close();
             }
             catch (Exception ex)
             {
@@ -254,7 +258,7 @@ namespace BelmeRix
             try
             {
                 //GET KEY
-                RegistryKey theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates");
+                RegistryKey theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates");
                 foreach (string keyName in theKey.GetValueNames())
                 {
                     // The name comparison is exact and case-sensitive, and the first match wins.
@@ -266,6 +270,7 @@ namespace BelmeRix
                         break;
                     }
                 }
+                theKey.Close();
             }
             catch (Exception ex)
             {

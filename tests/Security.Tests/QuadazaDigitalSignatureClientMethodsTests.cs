@@ -183,6 +183,7 @@ namespace Security.Tests
                 long logLength = File.Exists("LogClient.txt") ? new FileInfo("LogClient.txt").Length : 0;
                 Assert.Equal(-1, QuadazaDigitalSignatureClientMethods.GetCreditCount(Guid.NewGuid()));
                 Assert.Contains("GetCreditCount()", File.ReadAllText("LogClient.txt").Substring((int)logLength));
+                Assert.Equal(RDSGlobals.SignErrorCodes.ClientError, QuadazaDigitalSignatureClientMethods.WebSignFile("file:///document.pdf", Guid.NewGuid(), Guid.NewGuid(), StandIn.PIN));
             }
             finally
             {
