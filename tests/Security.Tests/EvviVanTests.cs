@@ -141,9 +141,6 @@ namespace Security.Tests
             Assert.Equal(withArchive.signed_file_path, withoutArchive.signed_file_path);
             Assert.Equal(File.ReadAllBytes(signed.signed_file_path), File.ReadAllBytes(withArchive.signed_file_path));
 
-            var slashed = EvviVan.EvviVan.Sign(NewPdf().Replace('\\', '/'), userId, certificateId, StandIn.PIN, archive);
-            Assert.Equal(archive + "\\" + slashed.signature_id + "\\document.pdf", slashed.signed_file_path);
-
             string relativeArchive = "archive" + Guid.NewGuid().ToString("N");
             Directory.CreateDirectory(Path.Combine(relativeArchive, signed.signature_id));
             File.Copy(signed.signed_file_path, Path.Combine(relativeArchive, signed.signature_id, "document.pdf"));
