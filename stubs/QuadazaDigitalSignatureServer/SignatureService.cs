@@ -179,6 +179,11 @@ namespace QuadazaDigitalSignatureServer
 
         #region Certificates
 
+        Company FindCompany(Guid companyId, string companyPIN)
+        {
+            return companies.FirstOrDefault(company => company.Id == companyId && company.PIN == companyPIN);
+        }
+
         public bool NewCompanyCertificate(Guid userId, int idNumber, string friendlyName, string fullName, string subject, string PIN)
         {
             if (FindUser(userId) == null)
@@ -190,7 +195,7 @@ namespace QuadazaDigitalSignatureServer
 
         public CertificateFiles NewUserCertificateWithIdNumber(Guid userId, Guid companyId, Guid creditId, string companyPIN, string friendlyName, string fullName, string subject, string PIN, string DEK, int certificateType, int idNumber)
         {
-            Company company = companies.FirstOrDefault(c => c.Id == companyId && c.PIN == companyPIN);
+            Company company = FindCompany(companyId, companyPIN);
             CreditRecord credit = credits.FirstOrDefault(record => record.UserId == userId && record.Credit.CreditId == creditId &&
                                                                    record.Credit.CertificateId == Guid.Empty && record.Credit.ValidUntil > DateTime.Now);
             if (FindUser(userId) == null || company == null || credit == null)
@@ -263,7 +268,7 @@ namespace QuadazaDigitalSignatureServer
         public bool RevokeCertificate(Guid userId, Guid companyId, Guid certificateId, string companyPIN)
         {
             UserCertificate found = FindCertificate(userId, certificateId);
-            if (found == null || found.CompanyId != companyId || !companies.Any(c => c.Id == companyId && c.PIN == companyPIN))
+            if (found == null || found.CompanyId != companyId || FindCompany(companyId, companyPIN) == null)
                 return false;
 
             found.IsRevoked = 1;
