@@ -189,24 +189,24 @@ namespace BelmeRix
                 resultArray = client.GetCertificateList(userId , 1);
                 client.Close();
 
-                foreach (Certificate swapCert in resultArray)
+                foreach (Certificate cert in resultArray)
                 {
                     RDSGlobals.CertificateStatus status;
 
-                    if (swapCert.isRevoked == 1)
+                    if (cert.isRevoked == 1)
                     {
                         status = RDSGlobals.CertificateStatus.REVOKED;
                     }
-                    else if (swapCert.creditValidTo < DateTime.Now || swapCert.certificateValidTo < DateTime.Now)
+                    else if (cert.creditValidTo < DateTime.Now || cert.certificateValidTo < DateTime.Now)
                     {
                         status = RDSGlobals.CertificateStatus.INVALID;
                     }
                     else
                     {
                         status = RDSGlobals.CertificateStatus.REMOTE;
-                        foreach (string[] i in details)
+                        foreach (string[] installed in details)
                         {
-                            if (swapCert.certificateId.ToString().ToLower() == i[1].ToLower())
+                            if (cert.certificateId.ToString().ToLower() == installed[1].ToLower())
                             {
                                 status = RDSGlobals.CertificateStatus.INSTALLED;
                                 break;
@@ -214,16 +214,16 @@ namespace BelmeRix
                         }
                     }
 
-                    if (swapCert.certificateId != Guid.Empty)
+                    if (cert.certificateId != Guid.Empty)
                     {
-                        certificates += swapCert.certificateId.ToString() + "\t";
-                        certificates += swapCert.companyId.ToString() + "\t";
-                        certificates += swapCert.creditId.ToString() + "\t";
-                        certificates += swapCert.isRevoked.ToString() + "\t";
-                        certificates += swapCert.friendlyName + "\t";
-                        certificates += swapCert.fullName + "\t";
-                        certificates += swapCert.creditValidTo.ToString("dd/MM/yyyy") + "\t";
-                        certificates += swapCert.certificateValidTo.ToString("dd/MM/yyyy") + "\t";
+                        certificates += cert.certificateId.ToString() + "\t";
+                        certificates += cert.companyId.ToString() + "\t";
+                        certificates += cert.creditId.ToString() + "\t";
+                        certificates += cert.isRevoked.ToString() + "\t";
+                        certificates += cert.friendlyName + "\t";
+                        certificates += cert.fullName + "\t";
+                        certificates += cert.creditValidTo.ToString("dd/MM/yyyy") + "\t";
+                        certificates += cert.certificateValidTo.ToString("dd/MM/yyyy") + "\t";
                         certificates += (int)status;
                         certificates += "\n";
                     }
@@ -406,12 +406,12 @@ namespace BelmeRix
                 Guid newCertificateId = Guid.Empty;
 
 
-                CertificateFiles retruenedCertFiles = client.NewUserCertificateWithIdNumber(userId, companyId, creditId, companyPIN,
+                CertificateFiles returnedCertFiles = client.NewUserCertificateWithIdNumber(userId, companyId, creditId, companyPIN,
                     friendlyName, fullName, subject, PIN, certFileName, (int)type, idNumber);
 
                 client.Close();
 
-                if (retruenedCertFiles.certificateId != Guid.Empty)
+                if (returnedCertFiles.certificateId != Guid.Empty)
                 {
                     //Files for website have no use since it's a remote certificate.
                     if (type == RDSGlobals.QuadazaCertificateType.WEB_CERTIFICATE) 
@@ -420,7 +420,7 @@ namespace BelmeRix
                     }            
                     else
                     {
-                        newCertificateId = retruenedCertFiles.certificateId;
+                        newCertificateId = returnedCertFiles.certificateId;
                         if (!certificatePath[certificatePath.Length - 1].Equals('\\'))
                         {
                             certificatePath += "\\";
@@ -434,23 +434,23 @@ namespace BelmeRix
                         certificatePath += newCertificateId.ToString() + ".pfx";
 
                         #region Save the PFX file
-                        byte[] swapBytes = Convert.FromBase64String(retruenedCertFiles.privateKey);
+                        byte[] fileBytes = Convert.FromBase64String(returnedCertFiles.privateKey);
 
-                        using (FileStream sw = new FileStream(certificatePath, FileMode.Create))
-                        using (BinaryWriter sr = new BinaryWriter(sw))
+                        using (FileStream stream = new FileStream(certificatePath, FileMode.Create))
+                        using (BinaryWriter writer = new BinaryWriter(stream))
                         {
-                            sr.Write(swapBytes);
+                            writer.Write(fileBytes);
                         }
 
                         #endregion
 
                         #region Save the CER file
-                        swapBytes = Convert.FromBase64String(retruenedCertFiles.publicKey);
+                        fileBytes = Convert.FromBase64String(returnedCertFiles.publicKey);
 
-                        using (FileStream sw = new FileStream(certificatePath + ".cer", FileMode.Create))
-                        using (BinaryWriter sr = new BinaryWriter(sw))
+                        using (FileStream stream = new FileStream(certificatePath + ".cer", FileMode.Create))
+                        using (BinaryWriter writer = new BinaryWriter(stream))
                         {
-                            sr.Write(swapBytes);
+                            writer.Write(fileBytes);
                         }
                         #endregion
 
@@ -473,13 +473,13 @@ namespace BelmeRix
                         //Intermediate certificate
                         store = new X509Store(StoreName.CertificateAuthority, StoreLocation.LocalMachine);
                         store.Open(OpenFlags.ReadWrite);
-                        store.Add(new X509Certificate2(Convert.FromBase64String(retruenedCertFiles.intermediatePublicKey)));
+                        store.Add(new X509Certificate2(Convert.FromBase64String(returnedCertFiles.intermediatePublicKey)));
                         store.Close();
 
                         //Root certificate
                         store = new X509Store(StoreName.AuthRoot, StoreLocation.LocalMachine);
                         store.Open(OpenFlags.ReadWrite);
-                        store.Add(new X509Certificate2(Convert.FromBase64String(retruenedCertFiles.rootPublicKey)));
+                        store.Add(new X509Certificate2(Convert.FromBase64String(returnedCertFiles.rootPublicKey)));
                         store.Close();
                         #endregion
                     }
@@ -598,9 +598,9 @@ namespace BelmeRix
             body = String.Empty;
             try
             {
-                MailDesignTemplate list = client.GetMailDesignTemplate(designCode, isEnglish);
-                subject = list.Subject;
-                body = list.Body;
+                MailDesignTemplate template = client.GetMailDesignTemplate(designCode, isEnglish);
+                subject = template.Subject;
+                body = template.Body;
                 client.Close();
             }
             catch (Exception e)
@@ -684,11 +684,11 @@ namespace BelmeRix
                 resultArray = client.GetSmtpDetails(domain);
                 client.Close();
 
-                foreach (SmtpDetails x in resultArray)
+                foreach (SmtpDetails smtp in resultArray)
                 {
-                    returnValue += x.host + "\t";
-                    returnValue += x.port.ToString() + "\t";
-                    returnValue += x.ssl.ToString() + "\t";
+                    returnValue += smtp.host + "\t";
+                    returnValue += smtp.port.ToString() + "\t";
+                    returnValue += smtp.ssl.ToString() + "\t";
                     returnValue += "\n";
                 }
             }
