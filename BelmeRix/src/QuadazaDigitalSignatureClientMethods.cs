@@ -71,7 +71,7 @@ namespace BelmeRix
 
             try
             {
-                certificatesList = client.GetCertificateList(userId , 1);
+                certificatesList = client.GetCertificateList(userId, (int)RDSGlobals.QuadazaCertificateType.LOCAL_CERTIFICATE);
                 client.Close();
             }
             catch (Exception e)
@@ -186,7 +186,7 @@ namespace BelmeRix
 
             try
             {
-                resultArray = client.GetCertificateList(userId , 1);
+                resultArray = client.GetCertificateList(userId, (int)RDSGlobals.QuadazaCertificateType.LOCAL_CERTIFICATE);
                 client.Close();
 
                 foreach (Certificate cert in resultArray)

@@ -87,7 +87,7 @@ namespace BelmeRix
             try
             {
                 //GET FRIENDLY NAME
-                RegistryKey theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates");
+                RegistryKey theKey = Registry.LocalMachine.OpenSubKey(RDSGlobals.registryCertificatesPath);
                 foreach (string keyName in theKey.GetValueNames())
                 {
                     // Value names are compared without case, so a stored GUID in upper or lower
@@ -104,7 +104,7 @@ namespace BelmeRix
                 {
                     certificateIdDetails = certificateId;
 
-                    theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates\" + certificateIdDetails.ToString());
+                    theKey = Registry.LocalMachine.OpenSubKey(RDSGlobals.registryCertificatesPath + "\\" + certificateIdDetails.ToString());
                     foreach (string keyName in theKey.GetValueNames())
                     {
                         switch (keyName.ToLower())
@@ -187,13 +187,13 @@ namespace BelmeRix
                 if (certificateIdDetails == Guid.Empty)
                     return false;
 
-                theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates");
+                theKey = Registry.LocalMachine.CreateSubKey(RDSGlobals.registryCertificatesPath);
                 // The parent key maps the GUID text to the friendly name. GetDetails needs this
                 // entry before it will read the per-certificate subkey.
                 theKey.SetValue(certificateIdDetails.ToString(), friendlyName);
                 theKey.Close();
 
-                theKey = Registry.LocalMachine.CreateSubKey(@"Software\QuadazaSignature\Certificates\" + certificateIdDetails.ToString());
+                theKey = Registry.LocalMachine.CreateSubKey(RDSGlobals.registryCertificatesPath + "\\" + certificateIdDetails.ToString());
                 theKey.SetValue("Type", signatureType);
                 // Trim throws if any path or text field is null; the catch then logs it and
                 // returns false. By then the friendly name entry and any values before it have
@@ -235,7 +235,7 @@ namespace BelmeRix
             try
             {
                 //GET KEY
-                theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates");
+                theKey = Registry.LocalMachine.OpenSubKey(RDSGlobals.registryCertificatesPath);
                 foreach (string keyName in theKey.GetValueNames())
                 {
                     // Each entry is { friendly name, lower-case GUID text }.
@@ -258,7 +258,7 @@ namespace BelmeRix
             try
             {
                 //GET KEY
-                RegistryKey theKey = Registry.LocalMachine.OpenSubKey(@"Software\QuadazaSignature\Certificates");
+                RegistryKey theKey = Registry.LocalMachine.OpenSubKey(RDSGlobals.registryCertificatesPath);
                 foreach (string keyName in theKey.GetValueNames())
                 {
                     // The name comparison is exact and case-sensitive, and the first match wins.
