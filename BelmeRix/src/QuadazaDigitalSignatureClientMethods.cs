@@ -26,9 +26,7 @@ namespace BelmeRix
             EndpointAddress endpoint = new EndpointAddress(address);
 
             //Creates an instance of the BelmeRix client 
-            QuadazaDigitalSignatureServiceClient quadazaClient = new QuadazaDigitalSignatureServiceClient(binding, endpoint);
-
-            return quadazaClient;
+            return new QuadazaDigitalSignatureServiceClient(binding, endpoint);
         }
 
         #endregion
@@ -179,8 +177,7 @@ namespace BelmeRix
             string certificates = string.Empty;
             Certificate[] resultArray = null;
 
-            List<string[]> details = new List<string[]>();
-            details = QuadazaDigitalSignatureDetails.GetInstalledCertificates();
+            List<string[]> details = QuadazaDigitalSignatureDetails.GetInstalledCertificates();
 
             QuadazaDigitalSignatureServiceClient client = GetClient();
 
